@@ -1,0 +1,10 @@
+namespace BootDVDMaker {
+    using System.Windows;
+    
+    
+    /// <summary>
+    /// Interaction logic for App.xaml
+    /// </summary>
+    public partial class App : System.Windows.Application {
+    }
+}
