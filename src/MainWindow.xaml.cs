@@ -145,7 +145,12 @@ namespace BootDVDMaker {
             {
                 if (makeing)
                 {
-                    MessageBox.Show("Az ISO képfájl elkészült", "Információ", MessageBoxButton.OK, MessageBoxImage.Information);
+                    // oscdimg exits with a non-zero code when it fails partway, e.g. on a full disk.
+                    int exitCode = ((Process)sender).ExitCode;
+                    if (exitCode == 0)
+                        MessageBox.Show("Az ISO képfájl elkészült", "Információ", MessageBoxButton.OK, MessageBoxImage.Information);
+                    else
+                        MessageBox.Show("Az ISO képfájl készítése sikertelen! Hibakód: " + exitCode, "Hiba", MessageBoxButton.OK, MessageBoxImage.Error);
                     makeing = false;
                 }
             }
