@@ -33,6 +33,7 @@ namespace BootDVDMaker {
         private Boolean SelectedISO = false;
         private bool makeing = false;
         private bool isStop = false; 
+        private List<int> oscdimgIds = new List<int>();
         
         /// <summary>
         /// MainWindow
@@ -127,6 +128,7 @@ namespace BootDVDMaker {
                 // Asynchronous reading must begin after Start; with both streams redirected and
                 // unread, the tool could block on a full pipe.
                 oscdimg.Start();
+                oscdimgIds.Add(oscdimg.Id);
                 oscdimg.BeginOutputReadLine();
                 oscdimg.BeginErrorReadLine();
             }
@@ -234,10 +236,10 @@ namespace BootDVDMaker {
                 Process[] localprocs = System.Diagnostics.Process.GetProcesses();
                 foreach (Process remotelocalproc in localprocs)
                 {
-                    if (remotelocalproc.ProcessName == "oscdimg")
+                    if (remotelocalproc.ProcessName == "oscdimg" && oscdimgIds.Contains(remotelocalproc.Id))
                     {
-                        // Every process named oscdimg on the machine is ended, not only the one
-                        // this window started, so closing the window also stops other builds.
+                        // Only the oscdimg processes this window started are ended; other builds
+                        // keep running.
                         remotelocalproc.Kill();
                     }
                 }
@@ -258,9 +260,10 @@ namespace BootDVDMaker {
                 Process[] localprocs = System.Diagnostics.Process.GetProcesses();
                 foreach (Process remotelocalproc in localprocs)
                 {
-                    if (remotelocalproc.ProcessName == "oscdimg")
+                    if (remotelocalproc.ProcessName == "oscdimg" && oscdimgIds.Contains(remotelocalproc.Id))
                     {
-                        // The message box appears once for each matching process that was killed.
+                        // The message box appears once for each build of this window that was
+                        // killed; other oscdimg processes keep running.
                         remotelocalproc.Kill();
                         MessageBox.Show("Az ISO képfájl készítés leállítva!", "Információ", MessageBoxButton.OK, MessageBoxImage.Stop);
                     }
