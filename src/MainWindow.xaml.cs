@@ -231,6 +231,8 @@ namespace BootDVDMaker {
 
         private void isomakerform_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
+            // As with stop, the Exited event raised by the kill below shows no result message.
+            isStop = true;
             try
             {
                 Process[] localprocs = System.Diagnostics.Process.GetProcesses();
