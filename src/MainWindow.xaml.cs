@@ -132,9 +132,10 @@ namespace BootDVDMaker {
                 oscdimg.BeginOutputReadLine();
                 oscdimg.BeginErrorReadLine();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                // E.g. oscdimg.exe is missing from the program's folder.
+                MessageBox.Show("Az oscdimg.exe nem indítható: " + ex.Message, "Hiba", MessageBoxButton.OK, MessageBoxImage.Error);
             }
             
         }
