@@ -93,9 +93,9 @@ namespace BootDVDMaker {
             if (System.IO.File.Exists(inputpath + "\\efi\\microsoft\\boot\\efisys.bin"))
             {
                 // When efisys.bin exists this replaces the BIOS-only option with a two-entry boot
-                // catalog: BIOS entry from etfsboot.com, then an EFI entry. The etfsboot.com path
-                // is used here without checking that it exists.
-                bio = " -bootdata:2#p0,e,b" + macska + inputpath + "\\boot\\etfsboot.com" + macska + "#pEF,e,b" + macska + inputpath + "\\efi\\microsoft\\boot\\efisys.bin" + macska;
+                // catalog: BIOS entry from etfsboot.com, then an EFI entry. Without etfsboot.com
+                // (bio still empty) the catalog holds the EFI entry alone.
+                bio = (bio == "" ? " -bootdata:1" : " -bootdata:2#p0,e,b" + macska + inputpath + "\\boot\\etfsboot.com" + macska) + "#pEF,e,b" + macska + inputpath + "\\efi\\microsoft\\boot\\efisys.bin" + macska;
             }
             
             try
