@@ -107,8 +107,9 @@ namespace BootDVDMaker {
                 // inside the program's folder.
                 oscdimg.StartInfo.WorkingDirectory = System.IO.Path.GetDirectoryName(RootPath);
                 // Quote characters are stripped from the disk name and output path so they cannot
-                // end the quoted argument early; the input path is quoted as it stands.
-                oscdimg.StartInfo.Arguments = "-u2 -udfver102 -h -l" + macska + diskName.Text.Replace(macska, "") + macska + bio + " -h " + macska + inputpath + macska + " " + macska + outpath.Replace(macska, "") + macska;
+                // end the quoted argument early; the input path's trailing backslashes (a drive
+                // root such as D:\) are doubled so they do not escape its closing quote.
+                oscdimg.StartInfo.Arguments = "-u2 -udfver102 -h -l" + macska + diskName.Text.Replace(macska, "") + macska + bio + " -h " + macska + inputpath + inputpath.Substring(inputpath.TrimEnd('\\').Length) + macska + " " + macska + outpath.Replace(macska, "") + macska;
                 oscdimg.StartInfo.CreateNoWindow = true;
                 oscdimg.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 oscdimg.EnableRaisingEvents = true;
