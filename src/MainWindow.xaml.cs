@@ -29,7 +29,7 @@ namespace BootDVDMaker {
         public string desktop = Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
         public string docs = Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
         public string system = Environment.GetFolderPath(System.Environment.SpecialFolder.System);
-        private String macska = "\"";
+        private String quote = "\"";
         private Boolean SelectedISO = false;
         private bool makeing = false;
         private bool isStop = false; 
@@ -88,14 +88,14 @@ namespace BootDVDMaker {
             String bio = "";
             if (System.IO.File.Exists(inputpath + "\\boot\\etfsboot.com"))
             {
-                bio = " -b" + macska + inputpath + "\\boot\\etfsboot.com" + macska;
+                bio = " -b" + quote + inputpath + "\\boot\\etfsboot.com" + quote;
             }
             if (System.IO.File.Exists(inputpath + "\\efi\\microsoft\\boot\\efisys.bin"))
             {
                 // When efisys.bin exists this replaces the BIOS-only option with a two-entry boot
                 // catalog: BIOS entry from etfsboot.com, then an EFI entry. Without etfsboot.com
                 // (bio still empty) the catalog holds the EFI entry alone.
-                bio = (bio == "" ? " -bootdata:1" : " -bootdata:2#p0,e,b" + macska + inputpath + "\\boot\\etfsboot.com" + macska) + "#pEF,e,b" + macska + inputpath + "\\efi\\microsoft\\boot\\efisys.bin" + macska;
+                bio = (bio == "" ? " -bootdata:1" : " -bootdata:2#p0,e,b" + quote + inputpath + "\\boot\\etfsboot.com" + quote) + "#pEF,e,b" + quote + inputpath + "\\efi\\microsoft\\boot\\efisys.bin" + quote;
             }
             
             try
@@ -109,7 +109,7 @@ namespace BootDVDMaker {
                 // Quote characters are stripped from the disk name and output path so they cannot
                 // end the quoted argument early; the input path's trailing backslashes (a drive
                 // root such as D:\) are doubled so they do not escape its closing quote.
-                oscdimg.StartInfo.Arguments = "-u2 -udfver102 -h -l" + macska + diskName.Text.Replace(macska, "") + macska + bio + " -h " + macska + inputpath + inputpath.Substring(inputpath.TrimEnd('\\').Length) + macska + " " + macska + outpath.Replace(macska, "") + macska;
+                oscdimg.StartInfo.Arguments = "-u2 -udfver102 -h -l" + quote + diskName.Text.Replace(quote, "") + quote + bio + " -h " + quote + inputpath + inputpath.Substring(inputpath.TrimEnd('\\').Length) + quote + " " + quote + outpath.Replace(quote, "") + quote;
                 oscdimg.StartInfo.CreateNoWindow = true;
                 oscdimg.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 oscdimg.EnableRaisingEvents = true;
