@@ -85,17 +85,17 @@ namespace BootDVDMaker {
         void MakeISO(String inputpath, String outpath) {
 
             isStop = false;
-            String bio = "";
+            String bootOptions = "";
             if (System.IO.File.Exists(inputpath + "\\boot\\etfsboot.com"))
             {
-                bio = " -b" + quote + inputpath + "\\boot\\etfsboot.com" + quote;
+                bootOptions = " -b" + quote + inputpath + "\\boot\\etfsboot.com" + quote;
             }
             if (System.IO.File.Exists(inputpath + "\\efi\\microsoft\\boot\\efisys.bin"))
             {
                 // When efisys.bin exists this replaces the BIOS-only option with a two-entry boot
                 // catalog: BIOS entry from etfsboot.com, then an EFI entry. Without etfsboot.com
-                // (bio still empty) the catalog holds the EFI entry alone.
-                bio = (bio == "" ? " -bootdata:1" : " -bootdata:2#p0,e,b" + quote + inputpath + "\\boot\\etfsboot.com" + quote) + "#pEF,e,b" + quote + inputpath + "\\efi\\microsoft\\boot\\efisys.bin" + quote;
+                // (bootOptions still empty) the catalog holds the EFI entry alone.
+                bootOptions = (bootOptions == "" ? " -bootdata:1" : " -bootdata:2#p0,e,b" + quote + inputpath + "\\boot\\etfsboot.com" + quote) + "#pEF,e,b" + quote + inputpath + "\\efi\\microsoft\\boot\\efisys.bin" + quote;
             }
             
             try
@@ -109,7 +109,7 @@ namespace BootDVDMaker {
                 // Quote characters are stripped from the disk name and output path so they cannot
                 // end the quoted argument early; the input path's trailing backslashes (a drive
                 // root such as D:\) are doubled so they do not escape its closing quote.
-                oscdimg.StartInfo.Arguments = "-u2 -udfver102 -h -l" + quote + diskName.Text.Replace(quote, "") + quote + bio + " -h " + quote + inputpath + inputpath.Substring(inputpath.TrimEnd('\\').Length) + quote + " " + quote + outpath.Replace(quote, "") + quote;
+                oscdimg.StartInfo.Arguments = "-u2 -udfver102 -h -l" + quote + diskName.Text.Replace(quote, "") + quote + bootOptions + " -h " + quote + inputpath + inputpath.Substring(inputpath.TrimEnd('\\').Length) + quote + " " + quote + outpath.Replace(quote, "") + quote;
                 oscdimg.StartInfo.CreateNoWindow = true;
                 oscdimg.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 oscdimg.EnableRaisingEvents = true;
@@ -121,7 +121,7 @@ namespace BootDVDMaker {
                 oscdimg.Exited += new System.EventHandler(myProcess_Exited);
                 // Checked only after the Process and its handlers are set up, so a folder with
                 // neither boot file shows the warning and starts nothing.
-                if (bio == "")
+                if (bootOptions == "")
                 {
                     MessageBox.Show("A megadott mappában nem található telepítőfájlok", "Figyelem", MessageBoxButton.OK, MessageBoxImage.Warning);
                     return;
