@@ -31,7 +31,7 @@ namespace BootDVDMaker {
         public string system = Environment.GetFolderPath(System.Environment.SpecialFolder.System);
         private String quote = "\"";
         private Boolean SelectedISO = false;
-        private bool makeing = false;
+        private bool making = false;
         private bool isStop = false; 
         private List<int> oscdimgIds = new List<int>();
         
@@ -147,7 +147,7 @@ namespace BootDVDMaker {
             // kill shows no "finished" message.
             if (!isStop)
             {
-                if (makeing)
+                if (making)
                 {
                     // oscdimg exits with a non-zero code when it fails partway, e.g. on a full disk.
                     int exitCode = ((Process)sender).ExitCode;
@@ -155,7 +155,7 @@ namespace BootDVDMaker {
                         MessageBox.Show("Az ISO képfájl elkészült", "Információ", MessageBoxButton.OK, MessageBoxImage.Information);
                     else
                         MessageBox.Show("Az ISO képfájl készítése sikertelen! Hibakód: " + exitCode, "Hiba", MessageBoxButton.OK, MessageBoxImage.Error);
-                    makeing = false;
+                    making = false;
                 }
             }
         }
@@ -180,7 +180,7 @@ namespace BootDVDMaker {
                             progressBar1.Value = int.Parse(str);
                             // Set only once real progress has been reported, so the exit handler
                             // announces completion only for a build that actually wrote data.
-                            makeing = true;
+                            making = true;
                         });
                     }
                 }
@@ -196,7 +196,7 @@ namespace BootDVDMaker {
                     sourcesTB.ClearValue(Control.BorderBrushProperty);
                     // Cleared before each build so a value left by an earlier run cannot trigger
                     // the completion message early.
-                    makeing = false;
+                    making = false;
                     MakeISO(sourcesTB.Text, isopath.Content.ToString());
                 }
                 else
@@ -256,7 +256,7 @@ namespace BootDVDMaker {
 
         private void stopBt_Click(object sender, RoutedEventArgs e)
         {
-            makeing = false;
+            making = false;
             isStop = true;
 
             try
