@@ -238,13 +238,13 @@ namespace BootDVDMaker {
             try
             {
                 Process[] localprocs = System.Diagnostics.Process.GetProcesses();
-                foreach (Process remotelocalproc in localprocs)
+                foreach (Process proc in localprocs)
                 {
-                    if (remotelocalproc.ProcessName == "oscdimg" && oscdimgIds.Contains(remotelocalproc.Id))
+                    if (proc.ProcessName == "oscdimg" && oscdimgIds.Contains(proc.Id))
                     {
                         // Only the oscdimg processes this window started are ended; other builds
                         // keep running.
-                        remotelocalproc.Kill();
+                        proc.Kill();
                     }
                 }
             }
@@ -262,13 +262,13 @@ namespace BootDVDMaker {
             try
             {
                 Process[] localprocs = System.Diagnostics.Process.GetProcesses();
-                foreach (Process remotelocalproc in localprocs)
+                foreach (Process proc in localprocs)
                 {
-                    if (remotelocalproc.ProcessName == "oscdimg" && oscdimgIds.Contains(remotelocalproc.Id))
+                    if (proc.ProcessName == "oscdimg" && oscdimgIds.Contains(proc.Id))
                     {
                         // The message box appears once for each build of this window that was
                         // killed; other oscdimg processes keep running.
-                        remotelocalproc.Kill();
+                        proc.Kill();
                         MessageBox.Show("Az ISO képfájl készítés leállítva!", "Információ", MessageBoxButton.OK, MessageBoxImage.Stop);
                     }
                 }
