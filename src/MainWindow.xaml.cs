@@ -237,8 +237,7 @@ namespace BootDVDMaker {
             isStop = true;
             try
             {
-                Process[] localprocs = System.Diagnostics.Process.GetProcesses();
-                foreach (Process proc in localprocs)
+                foreach (Process proc in Process.GetProcesses())
                 {
                     if (proc.ProcessName == "oscdimg" && oscdimgIds.Contains(proc.Id))
                     {
@@ -261,8 +260,7 @@ namespace BootDVDMaker {
 
             try
             {
-                Process[] localprocs = System.Diagnostics.Process.GetProcesses();
-                foreach (Process proc in localprocs)
+                foreach (Process proc in Process.GetProcesses())
                 {
                     if (proc.ProcessName == "oscdimg" && oscdimgIds.Contains(proc.Id))
                     {
