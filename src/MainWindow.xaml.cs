@@ -54,10 +54,10 @@ namespace BootDVDMaker {
             folderBrowserDialog1.SelectedPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
             if (folderBrowserDialog1.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                String kivalasztottmappa = folderBrowserDialog1.SelectedPath.ToString();
+                String kivalasztottmappa = folderBrowserDialog1.SelectedPath;
                 // A trailing backslash is removed because MakeISO appends "\\boot\\..." to this
                 // path.
-                if (kivalasztottmappa.ToString().EndsWith("\\"))
+                if (kivalasztottmappa.EndsWith("\\"))
                 {
                     sourcesTB.Text = kivalasztottmappa.Remove((kivalasztottmappa.Length-1));
                 }
@@ -228,7 +228,7 @@ namespace BootDVDMaker {
         private void progressBar1_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
             // The progress bar runs 0 to 100 and the taskbar expects 0 to 1, so 42 becomes 0.42.
-            TaskbarItemInfo.ProgressValue = (double)progressBar1.Value / 100;
+            TaskbarItemInfo.ProgressValue = progressBar1.Value / 100;
         }
 
         private void isomakerform_Closing(object sender, System.ComponentModel.CancelEventArgs e)
