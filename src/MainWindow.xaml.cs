@@ -25,7 +25,7 @@ namespace BootDVDMaker {
         public string temp = Path.GetTempPath();
         public string windir = Environment.GetEnvironmentVariable("WINDIR");
         public string programfiles = Environment.GetEnvironmentVariable("PROGRAMFILES");
-        public string allusers = Environment.GetEnvironmentVariable("USERPROFILE");
+        public string userprofile = Environment.GetEnvironmentVariable("USERPROFILE");
         public string desktop = Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
         public string docs = Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
         public string system = Environment.GetFolderPath(System.Environment.SpecialFolder.System);
